@@ -5,6 +5,8 @@ using System.Web.Http;
 using MelraDex.RapidApi;
 using Swashbuckle.Application;
 
+[assembly: System.Web.PreApplicationStartMethod(typeof(SwaggerConfig), "Register")]
+
 namespace MelraDex.RapidApi
 {
     /// <summary>

@@ -1,5 +1,7 @@
 using System.Web.Http;
+using System.Web.Http.Routing;
 using Microsoft.Web.Http;
+using Microsoft.Web.Http.Routing;
 using Microsoft.Web.Http.Versioning;
 
 namespace MelraDex.RapidApi
@@ -20,7 +22,8 @@ namespace MelraDex.RapidApi
             });
 
             // Web API routes
-            config.MapHttpAttributeRoutes();
+            // {version:apiVersion} in the route prefixes needs the apiVersion constraint.
+            config.MapHttpAttributeRoutes(new DefaultInlineConstraintResolver { ConstraintMap = { ["apiVersion"] = typeof(ApiVersionRouteConstraint) } });
         }
     }
 }

@@ -43,7 +43,7 @@ namespace MelraDex.RapidApi.RapidServices
                 foreach (var rapidJobDto in rapidJobDtos)
                 {
                     //map with Rapid Task
-                    var rapidTasks = _rapidJobService.GetRapidTasksAndCountsByRapidJobId(rapidJobs.First().Id);
+                    var rapidTasks = _rapidJobService.GetRapidTasksAndCountsByRapidJobId(rapidJobDto.RapidJobId);
                     // A job with no tasks keeps RapidTasks as mapped by AutoMapper.
                     if (rapidTasks.Any())
                     {

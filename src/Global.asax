@@ -1,0 +1,1 @@
+<%@ Application Codebehind="Global.asax.cs" Inherits="MelraDex.RapidApi.WebApiApplication" Language="C#" %>
