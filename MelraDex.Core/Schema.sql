@@ -8,7 +8,7 @@ CREATE TABLE IF NOT EXISTS rapid_jobs (
     site_id int NOT NULL REFERENCES sites (id),
     state int NOT NULL,
     emails text);
--- The task columns come before the counts: GetRapidTasksAndCountsByRapidJobId splits rows at inserted_records.
+-- GetRapidTasksAndCountsByRapidJobId splits rows at inserted_records.
 CREATE TABLE IF NOT EXISTS rapid_tasks (
     id serial PRIMARY KEY,
     rapid_job_id int NOT NULL REFERENCES rapid_jobs (id),

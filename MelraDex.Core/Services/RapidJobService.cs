@@ -41,19 +41,13 @@ namespace MelraDex.Core.Services
         public RapidJob ProcessQueuedRapidJobForProductionPush()
         {
             using (var connection = Database.Open())
-            using (var transaction = connection.BeginTransaction())
             {
-                var parameters = new { RapidState.Pushing, RapidStatus.Queued, RapidStatus.Processing, PushTaskTypes = _pushTaskTypes };
-                var rapidJob = connection.QueryFirstOrDefault<RapidJob>("SELECT j.* FROM rapid_jobs j WHERE j.state = @Pushing " +
-                    "AND EXISTS (SELECT 1 FROM rapid_tasks t WHERE t.rapid_job_id = j.id AND t.status = @Queued " +
-                    "AND t.task_type = ANY(@PushTaskTypes)) ORDER BY j.id LIMIT 1 FOR UPDATE SKIP LOCKED", parameters, transaction);
-                if (rapidJob != null)
-                {
-                    connection.Execute("UPDATE rapid_tasks SET status = @Processing WHERE rapid_job_id = @Id AND status = @Queued " +
-                        "AND task_type = ANY(@PushTaskTypes)", new { rapidJob.Id, RapidStatus.Queued, RapidStatus.Processing, PushTaskTypes = _pushTaskTypes }, transaction);
-                }
-                transaction.Commit();
-                return rapidJob;
+                // One statement: the job row is locked (skipped by a concurrent request) while its push tasks are taken.
+                return connection.QueryFirstOrDefault<RapidJob>("WITH job AS (SELECT j.* FROM rapid_jobs j WHERE j.state = @Pushing " +
+                    "AND EXISTS (SELECT 1 FROM rapid_tasks t WHERE t.rapid_job_id = j.id AND t.status = @Queued AND t.task_type = ANY(@PushTaskTypes)) " +
+                    "ORDER BY j.id LIMIT 1 FOR UPDATE SKIP LOCKED), taken AS (UPDATE rapid_tasks SET status = @Processing " +
+                    "WHERE rapid_job_id IN (SELECT id FROM job) AND status = @Queued AND task_type = ANY(@PushTaskTypes)) SELECT * FROM job",
+                    new { RapidState.Pushing, RapidStatus.Queued, RapidStatus.Processing, PushTaskTypes = _pushTaskTypes });
             }
         }
 

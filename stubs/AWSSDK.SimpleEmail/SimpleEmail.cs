@@ -9,16 +9,10 @@ using Amazon.SimpleEmail.Model;
 
 namespace Amazon.SimpleEmail
 {
-    /// <summary>
-    /// Sends e-mails; here, into the outbox folder.
-    /// </summary>
     public class AmazonSimpleEmailServiceClient : IDisposable
     {
-        private readonly RegionEndpoint _region;
-
         public AmazonSimpleEmailServiceClient(string awsAccessKeyId, string awsSecretAccessKey, RegionEndpoint region)
         {
-            _region = region;
         }
 
         public SendEmailResponse SendEmail(SendEmailRequest request)
@@ -27,7 +21,7 @@ namespace Amazon.SimpleEmail
             var outbox = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, ConfigurationManager.AppSettings["SimpleEmailOutbox"]);
             Directory.CreateDirectory(outbox);
             File.WriteAllText(Path.Combine(outbox, messageId + ".txt"),
-                $"Region: {_region?.SystemName}\nFrom: {request.Source}\nTo: {string.Join(", ", request.Destination.ToAddresses)}\n" +
+                $"From: {request.Source}\nTo: {string.Join(", ", request.Destination.ToAddresses)}\n" +
                 $"Subject: {request.Message.Subject.Data}\n\n--- text ---\n{request.Message.Body.Text?.Data}\n" +
                 $"--- html ---\n{request.Message.Body.Html?.Data}\n");
             return new SendEmailResponse { MessageId = messageId };

@@ -15,9 +15,6 @@ using Microsoft.Web.Http.Versioning;
 
 namespace Microsoft.Web.Http
 {
-    /// <summary>
-    /// An API version such as 1.0.
-    /// </summary>
     public class ApiVersion
     {
         private readonly int _majorVersion;
@@ -41,15 +38,12 @@ namespace Microsoft.Web.Http
         public override string ToString() => $"{_majorVersion}.{_minorVersion}";
     }
 
-    /// <summary>
-    /// Declares an API version that a controller serves.
-    /// </summary>
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public sealed class ApiVersionAttribute : Attribute
     {
         public ApiVersionAttribute(string version)
         {
-            Version = ApiVersion.Parse(version) ?? throw new FormatException($"'{version}' is not an API version.");
+            Version = ApiVersion.Parse(version);
         }
 
         public ApiVersion Version { get; }
@@ -58,9 +52,6 @@ namespace Microsoft.Web.Http
 
 namespace Microsoft.Web.Http.Routing
 {
-    /// <summary>
-    /// The route constraint behind {version:apiVersion}.
-    /// </summary>
     public class ApiVersionRouteConstraint : IHttpRouteConstraint
     {
         public bool Match(HttpRequestMessage request, IHttpRoute route, string parameterName, IDictionary<string, object> values, HttpRouteDirection routeDirection)
@@ -72,9 +63,6 @@ namespace Microsoft.Web.Http.Routing
 
 namespace Microsoft.Web.Http.Versioning
 {
-    /// <summary>
-    /// The options given to AddApiVersioning.
-    /// </summary>
     public class ApiVersioningOptions
     {
         public bool AssumeDefaultVersionWhenUnspecified { get; set; }
@@ -82,9 +70,6 @@ namespace Microsoft.Web.Http.Versioning
         public bool ReportApiVersions { get; set; }
     }
 
-    /// <summary>
-    /// Refuses a request for a version that the controller does not declare, and reports the supported versions.
-    /// </summary>
     internal class ApiVersionFilter : ActionFilterAttribute
     {
         private readonly ApiVersioningOptions _options;
@@ -101,8 +86,7 @@ namespace Microsoft.Web.Http.Versioning
                 && !supported.Contains(ApiVersion.Parse(requested)?.ToString()))
             {
                 actionContext.Response = actionContext.Request.CreateErrorResponse(HttpStatusCode.BadRequest,
-                    $"The resource at '{actionContext.Request.RequestUri.AbsolutePath}' does not support API version '{requested}'. " +
-                    $"Supported versions: {string.Join(", ", supported)}.");
+                    $"API version '{requested}' is not supported here. Supported versions: {string.Join(", ", supported)}.");
                 Report(actionContext.Response, supported);
             }
         }
@@ -131,9 +115,6 @@ namespace Microsoft.Web.Http.Versioning
 
 namespace System.Web.Http
 {
-    /// <summary>
-    /// Turns on API versioning for a configuration.
-    /// </summary>
     public static class ApiVersioningConfigurationExtensions
     {
         public static void AddApiVersioning(this HttpConfiguration configuration, Action<ApiVersioningOptions> setupAction)

@@ -18,9 +18,6 @@ using Newtonsoft.Json.Linq;
 
 namespace Swashbuckle.Application
 {
-    /// <summary>
-    /// Turns on the Swagger routes for a configuration.
-    /// </summary>
     public static class SwaggerConfigurationExtensions
     {
         public static SwaggerEnabledConfiguration EnableSwagger(this HttpConfiguration httpConfig, Action<SwaggerDocsConfig> configure)
@@ -52,9 +49,6 @@ namespace Swashbuckle.Application
         }
     }
 
-    /// <summary>
-    /// What the Swagger document holds, and the document itself.
-    /// </summary>
     public class SwaggerDocsConfig
     {
         internal HttpConfiguration HttpConfig;
@@ -82,8 +76,7 @@ namespace Swashbuckle.Application
         {
             // Summaries by member name, such as M:Namespace.Type.Method(System.Int32).
             var summaries = _xmlCommentsPaths.SelectMany(path => XDocument.Load(path).Descendants("member"))
-                .GroupBy(m => (string)m.Attribute("name"))
-                .ToDictionary(g => g.Key, g => string.Join(" ", ((string)g.First().Element("summary") ?? "").Split(new char[0], StringSplitOptions.RemoveEmptyEntries)));
+                .ToDictionary(m => (string)m.Attribute("name"), m => string.Join(" ", ((string)m.Element("summary") ?? "").Split(new char[0], StringSplitOptions.RemoveEmptyEntries)));
             var paths = new JObject();
             foreach (var path in HttpConfig.Services.GetApiExplorer().ApiDescriptions.GroupBy(d => "/" + d.RelativePath.Split('?')[0]).OrderBy(g => g.Key))
             {
@@ -98,15 +91,13 @@ namespace Swashbuckle.Application
             var method = ((ReflectedHttpActionDescriptor)description.ActionDescriptor).MethodInfo;
             var parameterTypes = string.Join(",", method.GetParameters().Select(p => p.ParameterType.FullName));
             summaries.TryGetValue($"M:{method.DeclaringType.FullName}.{method.Name}" + (parameterTypes.Length > 0 ? $"({parameterTypes})" : ""), out var summary);
-            var parameters = description.ParameterDescriptions.Select(p => p.Source == ApiParameterSource.FromBody
-                ? new JObject { ["name"] = p.Name, ["in"] = "body", ["required"] = true, ["schema"] = new JObject { ["type"] = "object" } }
-                : new JObject
-                {
-                    ["name"] = p.Name,
-                    ["in"] = path.Contains("{" + p.Name + "}") ? "path" : "query",
-                    ["required"] = path.Contains("{" + p.Name + "}") || !(p.ParameterDescriptor?.IsOptional ?? false),
-                    ["type"] = "string"
-                });
+            var parameters = description.ParameterDescriptions.Select(p => new JObject
+            {
+                ["name"] = p.Name,
+                ["in"] = p.Source == ApiParameterSource.FromBody ? "body" : path.Contains("{" + p.Name + "}") ? "path" : "query",
+                ["required"] = !(p.ParameterDescriptor?.IsOptional ?? false),
+                [p.Source == ApiParameterSource.FromBody ? "schema" : "type"] = p.Source == ApiParameterSource.FromBody ? new JObject { ["type"] = "object" } : (JToken)"string"
+            });
             return new JObject
             {
                 ["summary"] = summary,
@@ -116,16 +107,10 @@ namespace Swashbuckle.Application
         }
     }
 
-    /// <summary>
-    /// Settings of the Swagger UI page; it has none of its own here.
-    /// </summary>
     public class SwaggerUiConfig
     {
     }
 
-    /// <summary>
-    /// Returned by EnableSwagger, to turn on the UI.
-    /// </summary>
     public class SwaggerEnabledConfiguration
     {
         internal SwaggerDocsConfig DocsConfig;
@@ -145,7 +130,7 @@ namespace Swashbuckle.Application
         private string Page()
         {
             var document = DocsConfig.Document();
-            var html = new StringBuilder($"<!DOCTYPE html><html><head><meta charset=\"utf-8\"><title>{WebUtility.HtmlEncode((string)document["info"]["title"])}</title></head><body><table>");
+            var html = new StringBuilder($"<!DOCTYPE html><html><body><h1>{WebUtility.HtmlEncode((string)document["info"]["title"])}</h1><table>");
             foreach (var path in (JObject)document["paths"])
             {
                 foreach (var operation in (JObject)path.Value)

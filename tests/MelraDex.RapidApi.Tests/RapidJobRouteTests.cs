@@ -140,5 +140,53 @@ namespace MelraDex.RapidApi.Tests
             Assert.Equal("3,t,7,3", Sql<string>("SELECT concat_ws(',', status, is_error, updated_records, ignored_search_option_product_count) FROM rapid_tasks WHERE id = @report", new { report }));
             Assert.Equal(RapidStatus.Queued, Status(other));
         }
+            private void Update(int job, RapidState state, params RapidTaskDto[] tasks) => Put("update-rapid-job",
+            new RapidJobDto { RapidJobId = job, VendorId = 1, SiteId = 1, State = state, Emails = "a@acme.test;b@acme.test,c@acme.test", RapidTasks = tasks.ToList() });
+
+        private static RapidTaskDto Finished(int task, RapidTaskType type, int errors = 0, bool isError = false) => new RapidTaskDto
+            { RapidTaskId = task, TaskType = type, Status = RapidStatus.Finished, IsError = isError, InsertedRecords = 5, UpdatedRecords = 6, DeletedRecords = 7, ErrorRecords = errors };
+
+        [Fact]
+        public void FinishedReport_IsStoredAndMailedOnce()
+        {
+            var job = AddJob(RapidState.Reporting);
+            var report = AddTask(job, RapidTaskType.RapidProductReport, RapidStatus.Processing);
+
+            Update(job, RapidState.Reporting, Finished(report, RapidTaskType.RapidProductReport, 4));
+            Update(job, RapidState.Reporting, Finished(report, RapidTaskType.RapidProductReport, 4));
+
+            Assert.Equal("3|5|4|a@acme.test;b@acme.test,c@acme.test", Sql<string>("SELECT concat_ws('|', status, inserted_records, error_records, emails) " +
+                "FROM rapid_tasks t JOIN rapid_jobs j ON j.id = t.rapid_job_id WHERE t.id = @report", new { report }));
+            var mail = Mails().Single();
+            Assert.Contains("To: a@acme.test, b@acme.test, c@acme.test", mail);
+            Assert.Contains("Pre-processing completed", mail);
+            Assert.Contains("<td>Insert Count</td><td>5</td>", mail);
+            Assert.Contains("<td>Error Count</td><td>4</td>", mail);
+        }
+
+        [Fact]
+        public void FailedReport_SendsErrorMail()
+        {
+            var job = AddJob(RapidState.Reporting);
+            Update(job, RapidState.Reporting, Finished(AddTask(job, RapidTaskType.RapidProductReport, RapidStatus.Processing), RapidTaskType.RapidProductReport, isError: true));
+
+            Assert.Contains("Pre-processing failed", Mails().Single());
+        }
+
+        [Fact]
+        public void ProductionPush_IsMailedWhenNoPushTaskIsLeft()
+        {
+            var job = AddJob(RapidState.Pushing);
+            var inserts = AddTask(job, RapidTaskType.PushInserts, RapidStatus.Processing);
+            var updates = AddTask(job, RapidTaskType.PushUpdates, RapidStatus.Processing);
+            var deletes = AddTask(job, RapidTaskType.PushDeletes, RapidStatus.Queued);
+
+            Update(job, RapidState.Pushing, Finished(inserts, RapidTaskType.PushInserts, 2));
+            Assert.Empty(Mails());
+            Update(job, RapidState.Pushing, Finished(deletes, RapidTaskType.PushDeletes), Finished(updates, RapidTaskType.PushUpdates, 3), Finished(inserts, RapidTaskType.PushInserts, 2));
+
+            Assert.Matches("^(?:(?!Count).)*Insert Count</td><td[^>]*>5<.*Update Count</td><td[^>]*>6<.*Delete Count</td><td[^>]*>7<.*Error Count</td><td[^>]*>5<(?:(?!Count).)*$",
+                Mails().Single().Replace("\n", " "));
+        }
     }
 }

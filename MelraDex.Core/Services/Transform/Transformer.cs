@@ -13,20 +13,13 @@ namespace MelraDex.Core.Services.Transform
     {
         public static RapidTaskDto CompositeEntityToDto(RapidTaskInformation rapidTask)
         {
+            var task = rapidTask.RapidTask;
             return new RapidTaskDto
             {
-                RapidTaskId = rapidTask.RapidTask.Id,
-                RapidJobId = rapidTask.RapidTask.RapidJobId,
-                TaskType = rapidTask.RapidTask.TaskType,
-                Status = rapidTask.RapidTask.Status,
-                IsError = rapidTask.RapidTask.IsError,
-                InsertedRecords = rapidTask.InsertedRecords,
-                UpdatedRecords = rapidTask.UpdatedRecords,
-                DeletedRecords = rapidTask.DeletedRecords,
-                ErrorRecords = rapidTask.ErrorRecords,
-                UnchangedProductCount = rapidTask.UnchangedProductCount,
-                ReEnabledProductCount = rapidTask.ReEnabledProductCount,
-                IgnoredInRapidProductCount = rapidTask.IgnoredInRapidProductCount,
+                RapidTaskId = task.Id, RapidJobId = task.RapidJobId, TaskType = task.TaskType, Status = task.Status, IsError = task.IsError,
+                InsertedRecords = rapidTask.InsertedRecords, UpdatedRecords = rapidTask.UpdatedRecords, DeletedRecords = rapidTask.DeletedRecords,
+                ErrorRecords = rapidTask.ErrorRecords, UnchangedProductCount = rapidTask.UnchangedProductCount,
+                ReEnabledProductCount = rapidTask.ReEnabledProductCount, IgnoredInRapidProductCount = rapidTask.IgnoredInRapidProductCount,
                 IgnoredSearchOptionProductCount = rapidTask.IgnoredSearchOptionProductCount
             };
         }
@@ -36,26 +29,15 @@ namespace MelraDex.Core.Services.Transform
             return rapidTasks.Select(CompositeEntityToDto).ToList();
         }
 
-        public static RapidTaskInformation DtoToCompositeEntity(RapidTaskDto rapidTaskDto)
+        public static RapidTaskInformation DtoToCompositeEntity(RapidTaskDto dto)
         {
             return new RapidTaskInformation
             {
-                RapidTask = new RapidTask
-                {
-                    Id = rapidTaskDto.RapidTaskId,
-                    RapidJobId = rapidTaskDto.RapidJobId,
-                    TaskType = rapidTaskDto.TaskType,
-                    Status = rapidTaskDto.Status,
-                    IsError = rapidTaskDto.IsError
-                },
-                InsertedRecords = rapidTaskDto.InsertedRecords,
-                UpdatedRecords = rapidTaskDto.UpdatedRecords,
-                DeletedRecords = rapidTaskDto.DeletedRecords,
-                ErrorRecords = rapidTaskDto.ErrorRecords,
-                UnchangedProductCount = rapidTaskDto.UnchangedProductCount,
-                ReEnabledProductCount = rapidTaskDto.ReEnabledProductCount,
-                IgnoredInRapidProductCount = rapidTaskDto.IgnoredInRapidProductCount,
-                IgnoredSearchOptionProductCount = rapidTaskDto.IgnoredSearchOptionProductCount
+                RapidTask = new RapidTask { Id = dto.RapidTaskId, RapidJobId = dto.RapidJobId, TaskType = dto.TaskType, Status = dto.Status, IsError = dto.IsError },
+                InsertedRecords = dto.InsertedRecords, UpdatedRecords = dto.UpdatedRecords, DeletedRecords = dto.DeletedRecords,
+                ErrorRecords = dto.ErrorRecords, UnchangedProductCount = dto.UnchangedProductCount,
+                ReEnabledProductCount = dto.ReEnabledProductCount, IgnoredInRapidProductCount = dto.IgnoredInRapidProductCount,
+                IgnoredSearchOptionProductCount = dto.IgnoredSearchOptionProductCount
             };
         }
 
