@@ -350,9 +350,9 @@ namespace MelraDex.RapidApi.RapidServices
             _rapidJobService.UpdateRapidCleanupJob(rapidJobEntity, taskList);
         }
 
-        public void UpdateTaskStatus(RapidTaskDto rapidTaskDtp)
+        public void UpdateTaskStatus(RapidTaskDto rapidTaskDto)
         {
-            _rapidJobService.UpdateTaskStatus(rapidTaskDtp.RapidTaskId, rapidTaskDtp.Status);
+            _rapidJobService.UpdateTaskStatus(rapidTaskDto.RapidTaskId, rapidTaskDto.Status);
         }
     
         /// <summary>

@@ -154,12 +154,12 @@ namespace MelraDex.RapidApi.Controllers.V1
         /// <summary>
         /// Update the rapid task status.
         /// </summary>
-        /// <param name="rapidTaskDtp"></param>
+        /// <param name="rapidTaskDto"></param>
         [HttpPut]
         [Route("update-rapid-task-status")]
-        public void UpdateTaskStatus([FromBody]RapidTaskDto rapidTaskDtp)
+        public void UpdateTaskStatus([FromBody]RapidTaskDto rapidTaskDto)
         {
-            _rapidApiRapidJobService.UpdateTaskStatus(rapidTaskDtp);
+            _rapidApiRapidJobService.UpdateTaskStatus(rapidTaskDto);
         }
     }
 }
