@@ -204,7 +204,7 @@ namespace MelraDex.RapidApi.RapidServices
                         else
                         {
                             emailInfo.Subject = $"(JOB ID - {rapidJobDto.RapidJobId}) Pre-processing failed";
-                            emailInfo.HtmlBody = emailInfo.HtmlBody = GetReportingEmailBody(rapidJobDto, emailSettings.RapidAdminReportPageUrl, false);
+                            emailInfo.HtmlBody = GetReportingEmailBody(rapidJobDto, emailSettings.RapidAdminReportPageUrl, false);
                             emailInfo.TextBody = "Reports process Error";
                         }
 
@@ -335,7 +335,7 @@ namespace MelraDex.RapidApi.RapidServices
             // clients.
             return "<tr>" +
                         $"<td style='border: 1px solid black; padding: 5px;'>{countType}</td>" +
-                        $"<td style='border: 1px solid black; padding: 5px;'>{count.ToString()}</td>" +
+                        $"<td style='border: 1px solid black; padding: 5px;'>{count}</td>" +
                     "</tr>";
         }
         public void UpdateRapidReportTask(RapidTaskDto rapidTaskDto)
